@@ -41,6 +41,11 @@ namespace BaKaAlbum
         public String m_sDashBoardFix = "dashboard";
 
         /// <summary>
+        /// アルバム(ページ番号は page で渡す)
+        /// </summary>
+        public String m_sAlbumFix = "album";
+
+        /// <summary>
         /// 要素が存在するかを確認します
         /// 
         /// 存在する場合はそのインデックス、無い場合は-1を返します

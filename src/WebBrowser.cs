@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using SourceGrid;
 
 namespace BaKaAlbum
 {
@@ -76,6 +75,21 @@ namespace BaKaAlbum
         /// </summary>
         Videos = 0x00000020,
     }
+    /// <summary>
+    /// Win32 のメッセージ構造体
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MSG
+    {
+        public IntPtr hwnd;
+        public uint message;
+        public IntPtr wParam;
+        public IntPtr lParam;
+        public uint time;
+        public int pt_x;
+        public int pt_y;
+    }
+
     #region IOleControl Interface
 
     /// <summary>
