@@ -97,10 +97,8 @@ namespace BaKaAlbum
 
             // ダウンロード開始
             System.Uri ur = new System.Uri(sURL);
-            // WebClient がNULL なら作成する
-            if (downloadClient == null) {
-                // One shared WebClient; calling DownloadFileAsync while a previous download is
-                // still running throws NotSupportedException.
+            // WebClient がNULLか、前のダウンロード中なら作成する
+            if ((downloadClient == null) || downloadClient.IsBusy) {
                 downloadClient = new WebClient();
                 downloadClient.DownloadFileCompleted += new AsyncCompletedEventHandler(downloadClient_DownloadFileCompleted);
             }

@@ -435,12 +435,10 @@ namespace BaKaAlbum
                                  + "最終確認: " + m_oDoc.m_tLastCheck;
 
             // アクティビティ
-            m_oListActivity.BeginUpdate();
             m_oListActivity.Items.Clear();
             foreach (DataActivityDetail oDetail in m_oDoc.m_oActivity.m_aoActivities) {
                 m_oListActivity.Items.Add(new ListViewItem(new String[] { oDetail.GetTypeText(), oDetail.GetActivityText(), oDetail.GetTimeText() }));
             }
-            m_oListActivity.EndUpdate();
 
             // かのじょリスト
             FillKanojoGrid(m_oGridKanojo, m_oDoc.m_oConfig.m_oShowCaptionKanojoList, rKareshi.m_aoKanojos);

@@ -64,7 +64,7 @@ namespace BaKaAlbum
             //
             sPattern            = "</A> に奪われました。</SPAN><BR><SPAN>"; Regex regexShitNtr             = new Regex(sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             oMatches            = regexShitNtr.Matches(m_sHTML);
-            if (oMatches.Count > 0)     return eActivity.eActivity_U_Damage;
+            if (oMatches.Count > 0)     return eActivity.eActivity_U_Ntr;
 
             sPattern            = "</a> was stolen by <a href="; regexShitNtr               = new Regex(sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             oMatches            = regexShitNtr.Matches(m_sHTML);
@@ -98,7 +98,7 @@ namespace BaKaAlbum
             int nLevel          = 0;
 
             string sPattern     = "";
-            sPattern            += "レベル \"(" + "[0-9]*?" + ")\" になりました。";
+            sPattern            += "(?:レベル |became Lev\\.)\"(" + "[0-9]*?" + ")\"";
 
             Regex regex         = new Regex(sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             MatchCollection oMatches = regex.Matches(m_sHTML);

@@ -131,8 +131,7 @@ namespace BaKaAlbum
         {
             string sPath        = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + "html" + "\\" + "dashboard" + ".html";
             StreamWriter oOut   = new StreamWriter(sPath, false, System.Text.Encoding.UTF8);
-            Console.SetOut(oOut);
-            Console.WriteLine(m_sHTML);
+            oOut.WriteLine(m_sHTML);
             oOut.Dispose();
 
         }

@@ -337,8 +337,7 @@ namespace BaKaAlbum
             String sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             sPath = sPath + "\\html\\" + iID.ToString() + ".html";
             StreamWriter sr = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
-            Console.SetOut(sr);
-            Console.WriteLine(m_sHTML);
+            sr.WriteLine(m_sHTML);
             sr.Dispose();
         }
     }

@@ -140,10 +140,7 @@ namespace BaKaAlbum
             String sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             sPath = sPath + "\\html\\" + "Kabojos.html";
             StreamWriter sr = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
-            // Redirects Console for the whole process to this writer, which is disposed just
-            // after.
-            Console.SetOut(sr);
-            Console.WriteLine(m_sHTML);
+            sr.WriteLine(m_sHTML);
             sr.Dispose();
         }
     }
