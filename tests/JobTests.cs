@@ -143,7 +143,7 @@ namespace BaKaAlbum.Tests
                 App.Update(oForm);
                 List<DataKanojo> aoKanojos = oForm.m_oDoc.m_oKareshi.m_aoKanojos;
                 Assert.All(aoKanojos, k => Assert.True(k.m_bGetDetail));
-                Assert.All(aoKanojos, k => Assert.True(File.Exists(oForm.m_oDoc.m_oImages.GetKanojoIconPath(k.m_nID).Replace('\\', '/'))));
+                App.Pump(() => aoKanojos.All(k => File.Exists(oForm.m_oDoc.m_oImages.GetKanojoIconPath(k.m_nID))));
                 DataKanojo oKanojo = aoKanojos[1];
                 Assert.Equal("2010-02-02", oKanojo.m_sBirthDay);
                 Assert.Equal("大阪", oKanojo.m_sPlaceOfBirth);
