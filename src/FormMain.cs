@@ -240,6 +240,14 @@ namespace BaKaAlbum
         }
 
         /// <summary>
+        /// アルバムのページを開きます
+        /// </summary>
+        private void NavigateAlbum(int nPage) {
+            m_nAlbumPage = nPage;
+            Navigate(eStep.Album, m_oDoc.m_oConfig.m_sAlbumFix + "?page=" + nPage, "アルバム " + nPage + " ページ目を読み込み中...");
+        }
+
+        /// <summary>
         /// 更新を始めます(ログイン → ダッシュボード → アルバム → 各かのじょ)
         /// </summary>
         public void StartUpdate() {
@@ -296,16 +304,14 @@ namespace BaKaAlbum
             // ダッシュボード
             case eStep.Dashboard:
                 ReadDashboard(nIEVer, sHTML);
-                m_nAlbumPage = 1;
-                Navigate(eStep.Album, m_oDoc.m_oConfig.m_sAlbumFix + "?page=1", "アルバム 1 ページ目を読み込み中...");
+                NavigateAlbum(1);
                 break;
             // アルバム: かのじょがいないページまで読む
             case eStep.Album:
                 HtmlKanojoList oList = new HtmlKanojoList(nIEVer, sHTML, m_oDoc, m_oDoc.m_oKareshi);
                 oList.DebugOutputHtml();
                 if (oList.GetKanojos(m_oDoc.m_oKareshi.m_aoKanojos, m_nAlbumPage)) {
-                    m_nAlbumPage++;
-                    Navigate(eStep.Album, m_oDoc.m_oConfig.m_sAlbumFix + "?page=" + m_nAlbumPage, "アルバム " + m_nAlbumPage + " ページ目を読み込み中...");
+                    NavigateAlbum(m_nAlbumPage + 1);
                     break;
                 }
                 m_nKanojo = -1;
