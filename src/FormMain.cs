@@ -107,10 +107,10 @@ namespace BaKaAlbum
             TabPage oTabKareshi = new TabPage("カレシ");
             Panel oPanelKareshi = new Panel();
             oPanelKareshi.Dock = DockStyle.Top;
-            oPanelKareshi.Height = 120;
+            oPanelKareshi.Height = 156;
             m_oPictKareshi.SetBounds(8, 8, 100, 100);
             m_oPictKareshi.SizeMode = PictureBoxSizeMode.Zoom;
-            m_oLabelKareshi.SetBounds(120, 8, 500, 110);
+            m_oLabelKareshi.SetBounds(120, 8, 500, 140);
             oPanelKareshi.Controls.AddRange(new Control[] { m_oPictKareshi, m_oLabelKareshi });
             m_oListActivity.Dock = DockStyle.Fill;
             m_oListActivity.View = View.Details;
@@ -418,8 +418,8 @@ namespace BaKaAlbum
                     return new Bitmap(oImage);
                 }
             }
-            catch (ArgumentException) {
-                // ダウンロード中
+            catch (Exception oEx) when (oEx is ArgumentException || oEx is IOException) {
+                // ダウンロード中 (書き込み中で開けない場合も)
                 return oDefault;
             }
         }

@@ -165,16 +165,17 @@ namespace BaKaAlbum.Tests
         [Fact]
         public void KanojoListShowsTheChosenColumnsThumbnailsAndAppPosition() {
             using (FormMain oForm = App.StartNew()) {
+                // 取得中のアイコンを表示しても更新は終わる
+                App.MenuItem(oForm.m_oMenuKanojoList, "Thumbnail").PerformClick();
                 App.Update(oForm);
+                Assert.StartsWith("更新しました。", oForm.m_oStatus.Text);
                 DataGridView oGrid = oForm.m_oGridKanojo;
-                Assert.Equal(new List<String> { "No", "ID", "Name", "LoveLevel", "BirthDay", "PlaceOfBirth", "Nationality", "Category", "Company Name", "TheSource", "Follower", "属性" }, Headers(oGrid));
+                Assert.Equal(new List<String> { "No", "Thumbnail", "ID", "Name", "LoveLevel", "BirthDay", "PlaceOfBirth", "Nationality", "Category", "Company Name", "TheSource", "Follower", "属性" }, Headers(oGrid));
                 Assert.Equal(25, oGrid.Rows.Count);
                 Assert.Equal(new object[] { 2, 102, "ミク", 38, "2010-02-02", "大阪", "日本", "スナック菓子", "Snack Inc.", "ポテトチップス", 2, "" },
-                             oGrid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value).ToArray());
+                             oGrid.Rows[1].Cells.Cast<DataGridViewCell>().Where(c => c.ColumnIndex != 1).Select(c => c.Value).ToArray());
 
-                DataConfigShowMenu oShow = oForm.m_oDoc.m_oConfig.m_oShowCaptionKanojoList;
-                oShow.m_abShow[1] = true;
-                oShow.m_abShow[12] = true;
+                oForm.m_oDoc.m_oConfig.m_oShowCaptionKanojoList.m_abShow[12] = true;
                 oForm.RefreshViews();
                 Assert.Equal(14, oGrid.Columns.Count);
                 Assert.True(IsDownloaded((Image)oGrid[1, 0].Value));
