@@ -35,11 +35,9 @@ namespace BaKaAlbum
         /// 初期化
         /// </summary>
         public void Init() {
-            // Only captions and show flags are cleared here; m_abEnable keeps its old entries, so
-            // after a second Init it is longer than the other two lists and index i no longer
-            // lines up across all three.
             m_asCaption.Clear();
             m_abShow.Clear();
+            m_abEnable.Clear();
 
             // Order defines the column index used everywhere else: "No" is index 0, "属性" is index
             // 13; inserting a row shifts every later column.

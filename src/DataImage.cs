@@ -24,8 +24,8 @@ namespace BaKaAlbum
         /// <param name="sPath"></param>
         /// <returns></returns>
         public Boolean IsCatched(String sPath) {
-            // Existence of the file alone counts as cached; a partial or empty download still
-            // counts.
+            // Existence of the file alone counts as cached; a failed download is deleted, but one
+            // cut short without an error still counts.
             return System.IO.File.Exists(sPath);
         }
 
@@ -102,7 +102,7 @@ namespace BaKaAlbum
                 downloadClient = new WebClient();
                 downloadClient.DownloadFileCompleted += new AsyncCompletedEventHandler(downloadClient_DownloadFileCompleted);
             }
-            downloadClient.DownloadFileAsync(ur, sSavePath);
+            downloadClient.DownloadFileAsync(ur, sSavePath, sSavePath);
 
         }
 
@@ -112,8 +112,9 @@ namespace BaKaAlbum
         /// <param name="sender"></param>
         /// <param name="e"></param>
         void downloadClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e) {
-            // エラーの場合
+            // エラーの場合 (途中のファイルはキャッシュ済みとみなされるので消す)
             if (e.Error != null) {
+                System.IO.File.Delete((String)e.UserState);
                 return;
             }
             // キャンセルの場合

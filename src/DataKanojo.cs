@@ -52,6 +52,9 @@ namespace BaKaAlbum
         }
         public void SetEmenet(string sElements)
         {
+            if (m_asElement == null) {
+                m_asElement     = new List<string>();
+            }
             for (int _nIdx = 0; _nIdx < m_asElement.Count; _nIdx++) {
 				m_pDoc.m_oConfig.RemoveKanojoElement( m_asElement[_nIdx], this );
             }
@@ -66,6 +69,9 @@ namespace BaKaAlbum
 
         public bool IsMyElement(string sElement)
         {
+            if (m_asElement == null) {
+                m_asElement     = new List<string>();
+            }
             for (int _nIdx = 0; _nIdx < m_asElement.Count; _nIdx++) {
                 if (m_asElement[_nIdx] == sElement) {
                     return true;

@@ -50,8 +50,8 @@ namespace BaKaAlbum
             sLocation           += nMaxGirlCount.ToString();
             sLocation           += "] ";
 
-            if (nIndex < 5) sLocation += "上段";
-            else if (nIndex < 9) sLocation += "中段";
+            if (nIndex < 4) sLocation += "上段";
+            else if (nIndex < 8) sLocation += "中段";
             else sLocation += "下段";
             sLocation += ((nIndex % 4) + 1).ToString() + "列目";
 

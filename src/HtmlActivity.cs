@@ -175,9 +175,11 @@ namespace BaKaAlbum
             } else if (sType == "sec" || sType == "secs") {
                 nQuality        = 0;
                 rTime           = DateTime.Now.AddSeconds(-nTerm);
+            } else {
+                return false;
             }
 
-            return false;
+            return true;
         }
     }
 }

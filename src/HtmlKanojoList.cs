@@ -116,8 +116,8 @@ namespace BaKaAlbum
                 // 既に登録されている場合は恋話Lvのみ更新、未登録なら新規追加
                 if (m_pDoc.m_oKareshi.m_dKanojos.ContainsKey(rKanojo.m_nID)) {
                     m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_nIndex = rKanojo.m_nIndex;
+                    m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_nLastLoveLv = m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_nLoveLevel;
                     m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_nLoveLevel = rKanojo.m_nLoveLevel;
-                    m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_nLastLoveLv = rKanojo.m_nLastLoveLv;
                     m_pDoc.m_oKareshi.m_dKanojos[rKanojo.m_nID].m_sIconURL = rKanojo.m_sIconURL;
                 }
                 else {

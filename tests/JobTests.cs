@@ -128,11 +128,13 @@ namespace BaKaAlbum.Tests
                 Assert.Equal(89, oLast.m_nLoveLevel);
                 Assert.Equal("http://www.barcodekanojo.com/profile_images/kanojo/125/1/icon.png", oLast.m_sIconURL);
 
-                oLast.m_nLoveLevel = 0;
+                // 前回は 50 だった
+                oLast.m_nLoveLevel = 50;
                 App.Update(oForm);
                 Assert.Equal(25, aoKanojos.Count);
                 Assert.Same(oLast, aoKanojos[24]);
                 Assert.Equal(89, oLast.m_nLoveLevel);
+                Assert.Equal(50, oLast.m_nLastLoveLv);
             }
         }
 
@@ -181,6 +183,8 @@ namespace BaKaAlbum.Tests
                 Assert.True(IsDownloaded((Image)oGrid[1, 0].Value));
                 Assert.Equal("[13 - 24 / 25] 上段2列目", oGrid[12, 13].Value);
                 Assert.Equal("[1 - 12 / 25] 下段2列目", oGrid[12, 9].Value);
+                // 4 列なので 5 番目は 2 段目
+                Assert.Equal("[1 - 12 / 25] 中段1列目", oGrid[12, 4].Value);
             }
         }
 
