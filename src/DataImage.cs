@@ -43,11 +43,11 @@ namespace BaKaAlbum
         /// <summary>
         /// かのじょアイコンのパスを取得します
         /// </summary>
-        /// <param name="nKnojoID"></param>
+        /// <param name="nKanojoID"></param>
         /// <returns></returns>
-        public String GetKanojoIconPath(Int32 nKnojoID) {
+        public String GetKanojoIconPath(Int32 nKanojoID) {
             String sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            sPath = sPath + "\\img_catch\\kanojo\\" + nKnojoID.ToString() + ".png";
+            sPath = sPath + "\\img_catch\\kanojo\\" + nKanojoID.ToString() + ".png";
             return sPath;
         }
 
@@ -96,13 +96,13 @@ namespace BaKaAlbum
             String sSavePath = sPath;
 
             // ダウンロード開始
-            System.Uri ur = new System.Uri(sURL);
+            System.Uri oUri = new System.Uri(sURL);
             // WebClient がNULLか、前のダウンロード中なら作成する
             if ((downloadClient == null) || downloadClient.IsBusy) {
                 downloadClient = new WebClient();
                 downloadClient.DownloadFileCompleted += new AsyncCompletedEventHandler(downloadClient_DownloadFileCompleted);
             }
-            downloadClient.DownloadFileAsync(ur, sSavePath, sSavePath);
+            downloadClient.DownloadFileAsync(oUri, sSavePath, sSavePath);
 
         }
 

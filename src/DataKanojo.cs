@@ -50,7 +50,7 @@ namespace BaKaAlbum
             }
             return sRes;
         }
-        public void SetEmenet(string sElements)
+        public void SetElement(string sElements)
         {
             if (m_asElement == null) {
                 m_asElement     = new List<string>();

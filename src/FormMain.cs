@@ -525,7 +525,7 @@ namespace BaKaAlbum
             if (rKanojo == null) {
                 return;
             }
-            rKanojo.SetEmenet(Convert.ToString(oGrid[e.ColumnIndex, e.RowIndex].Value));
+            rKanojo.SetElement(Convert.ToString(oGrid[e.ColumnIndex, e.RowIndex].Value));
             // 編集中のグリッドは作り直せないので後で
             BeginInvoke((MethodInvoker)RefreshViews);
         }

@@ -137,9 +137,9 @@ namespace BaKaAlbum
         /// <param name="sBirthDay"></param>
         /// <param name="sPlaceOfBirth"></param>
         /// <param name="sNationality"></param>
-        /// <param name="TheSource"></param>
+        /// <param name="sTheSource"></param>
         /// <returns></returns>
-        private Boolean GetKanojoDetail(ref String sBirthDay, ref String sPlaceOfBirth, ref String sNationality, ref String TheSource) {
+        private Boolean GetKanojoDetail(ref String sBirthDay, ref String sPlaceOfBirth, ref String sNationality, ref String sTheSource) {
             // ここはIEVerによって変わる
             // HTML解析文字列
             String sRegex = "";
@@ -183,7 +183,7 @@ namespace BaKaAlbum
             sBirthDay = mcProfile[0].Groups[3].Value;
             sPlaceOfBirth = mcProfile[0].Groups[6].Value;
             sNationality = mcProfile[0].Groups[9].Value;
-            TheSource = mcProfile[0].Groups[13].Value;
+            sTheSource = mcProfile[0].Groups[13].Value;
             return true;
         }
 
@@ -333,12 +333,12 @@ namespace BaKaAlbum
         /// <summary>
         /// デバッグ用HTMLを出力します
         /// </summary>
-        public void DebugOutputHtml(int iID) {
+        public void DebugOutputHtml(int nID) {
             String sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            sPath = sPath + "\\html\\" + iID.ToString() + ".html";
-            StreamWriter sr = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
-            sr.WriteLine(m_sHTML);
-            sr.Dispose();
+            sPath = sPath + "\\html\\" + nID.ToString() + ".html";
+            StreamWriter sw = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
+            sw.WriteLine(m_sHTML);
+            sw.Dispose();
         }
     }
 }

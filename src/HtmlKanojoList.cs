@@ -139,9 +139,9 @@ namespace BaKaAlbum
             // StreamWriter throws.
             String sPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             sPath = sPath + "\\html\\" + "Kabojos.html";
-            StreamWriter sr = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
-            sr.WriteLine(m_sHTML);
-            sr.Dispose();
+            StreamWriter sw = new StreamWriter(sPath, false, System.Text.Encoding.GetEncoding("utf-8"));
+            sw.WriteLine(m_sHTML);
+            sw.Dispose();
         }
     }
 }
