@@ -84,7 +84,7 @@ namespace BaKaAlbum
             rElem.m_nIndex = m_aoElement.Count;
 
             m_aoElement.Add(rElem);
-            return m_aoElement[m_aoElement.Count - 1];
+            return rElem;
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace BaKaAlbum
             rElem.m_arKanojos.Add(rKanojo);
 
             m_aoElement.Add(rElem);
-            return m_aoElement[m_aoElement.Count - 1];
+            return rElem;
         }
 
         /// <summary>

@@ -93,8 +93,6 @@ namespace BaKaAlbum
                 return;
             }
 
-            String sSavePath = sPath;
-
             // ダウンロード開始
             System.Uri oUri = new System.Uri(sURL);
             // WebClient がNULLか、前のダウンロード中なら作成する
@@ -102,7 +100,7 @@ namespace BaKaAlbum
                 downloadClient = new WebClient();
                 downloadClient.DownloadFileCompleted += new AsyncCompletedEventHandler(downloadClient_DownloadFileCompleted);
             }
-            downloadClient.DownloadFileAsync(oUri, sSavePath, sSavePath);
+            downloadClient.DownloadFileAsync(oUri, sPath, sPath);
 
         }
 

@@ -103,7 +103,6 @@ namespace BaKaAlbum
                 // にっかん
                 rKanojo.m_sTheSource = mcKanojos[i].Groups[4].Value;
                 // 恋話Lv（アイコンはlist用画像、Value用画像、解析文字列のIEVersionによりグループが異なる
-                rKanojo.m_nLastLoveLv = rKanojo.m_nLoveLevel;
                 // Love level is read from the width percentage of the gauge image; on a parse
                 // failure TryParse leaves 0.
                 Int32.TryParse(mcKanojos[i].Groups[7].Value, out rKanojo.m_nLoveLevel);
@@ -124,7 +123,7 @@ namespace BaKaAlbum
                     rKanojos.Add(rKanojo);
                     // The same object is placed in both the caller's list and the dictionary, so
                     // later edits through either are shared.
-                    m_pDoc.m_oKareshi.m_dKanojos.Add(rKanojo.m_nID, rKanojos[rKanojos.Count - 1]);
+                    m_pDoc.m_oKareshi.m_dKanojos.Add(rKanojo.m_nID, rKanojo);
                 }
             }
 
