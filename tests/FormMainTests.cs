@@ -9,10 +9,10 @@ using Xunit;
 namespace BaKaAlbum.Tests
 {
     /// <summary>
-    /// ../shared/JOBS.md の仕事を、利用者と同じくメインウィンドウから、スタンドインのサイトに対して行う
+    /// 利用者と同じくメインウィンドウから、スタンドインのサイトに対して各機能を確かめる
     /// </summary>
     [Collection("site")]
-    public class JobTests
+    public class FormMainTests
     {
         private static List<String> Headers(DataGridView oGrid) {
             return oGrid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText).ToList();
@@ -23,7 +23,6 @@ namespace BaKaAlbum.Tests
             return ((Bitmap)oImage).GetPixel(25, 25).ToArgb() != Color.White.ToArgb();
         }
 
-        // 1
         [Fact]
         public void StartCreatesFoldersAndMakesTheSavedDocumentWhole() {
             using (FormMain oForm = App.StartNew()) {
@@ -44,7 +43,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 2
         [Fact]
         public void LoginRefusesAWrongPasswordAndLeavesTheDataAsItWas() {
             using (FormMain oForm = App.StartNew()) {
@@ -64,7 +62,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 3
         [Fact]
         public void DashboardFillsThePlayerAndShowsTheDownloadedIcon() {
             using (FormMain oForm = App.StartNew()) {
@@ -84,7 +81,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 4
         [Fact]
         public void ActivityLogShowsEveryKindAndAddsOnlyNewOnes() {
             using (FormMain oForm = App.StartNew()) {
@@ -114,7 +110,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 5
         [Fact]
         public void AlbumPagesFillTheKanojoListAndUpdateKnownOnes() {
             using (FormMain oForm = App.StartNew()) {
@@ -138,7 +133,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 6
         [Fact]
         public void EachKanojoPageIsReadOnceAndItsIconDownloaded() {
             using (FormMain oForm = App.StartNew()) {
@@ -163,7 +157,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 7
         [Fact]
         public void KanojoListShowsTheChosenColumnsThumbnailsAndAppPosition() {
             using (FormMain oForm = App.StartNew()) {
@@ -188,7 +181,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 8
         [Fact]
         public void ColumnMenusShowAndHideColumnsButDisabledOnesStay() {
             using (FormMain oForm = App.StartNew()) {
@@ -218,7 +210,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 9, 10
         [Fact]
         public void AttributesGroupKanojosAndSurviveARestart() {
             using (FormMain oForm = App.StartNew()) {
@@ -248,7 +239,6 @@ namespace BaKaAlbum.Tests
             }
         }
 
-        // 11
         [Fact]
         public void PagesAreWrittenToHtmlAndTheConsoleStillWorks() {
             using (FormMain oForm = App.StartNew()) {
